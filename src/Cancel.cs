@@ -1,0 +1,360 @@
+namespace Pro {
+    using System;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.IO;
+    using System.Linq;
+    using System.Windows.Forms;
+    using System.Xml;
+
+    public class Cancel : Form {
+        private IContainer components;
+        private GroupBox groupBox1;
+        private Button button1;
+        private CheckedListBox checkedListBox1;
+        private Button button5;
+        private Button button2;
+        private Label label1;
+        private ToolTip toolTip1;
+        private CheckBox checkBox1;
+        private TextBox textBox1;
+        private Label label2;
+
+        public Cancel() {
+            this.InitializeComponent();
+        }
+
+        private bool checkAllow { get; set; }
+
+        private void button1_Click(object sender, EventArgs e) {
+            this.checkAllow = true;
+            foreach (int num in this.checkedListBox1.CheckedIndices) {
+                this.checkedListBox1.SetItemCheckState(num, CheckState.Unchecked);
+            }
+            this.groupBox1.Text = " Протоколи: ";
+        }
+
+        private void button2_Click(object sender, EventArgs e) {
+            if (this.checkedListBox1.CheckedItems.Count == 0) {
+                MyMessageBox.Show(this, "Моля, изберете от списъка с протоколи за анулиране!");
+            } else if (this.textBox1.Text.Length == 0) {
+                MyMessageBox.Show(this, "Моля, въведете причина за анулиране!");
+                this.textBox1.Select();
+            } else {
+                if (!Directory.Exists(Application.StartupPath + @"\ePRO\Export\")) {
+                    Directory.CreateDirectory(Application.StartupPath + @"\ePRO\Export");
+                }
+                // Builds "EPro_YYYY_MM_DD_hh_mm_ss_.xml" with two-digit parts, e.g. month 3 gives
+                // "03"; the last separator leaves an underscore before ".xml".
+                string filename = string.Format("{0}_{1}_{2}_{3}_{4}_{5}_{6}_{7}", new object[] { Application.StartupPath + @"\ePRO\Export\EPro", DateTime.Today.Year.ToString(), Tools.ZeroLeads(DateTime.Today.Month, 2), Tools.ZeroLeads(DateTime.Today.Day, 2), Tools.ZeroLeads(DateTime.Now.Hour, 2), Tools.ZeroLeads(DateTime.Now.Minute, 2), Tools.ZeroLeads(DateTime.Now.Second, 2), ".xml" });
+                try {
+                    XmlDocument node3 = new XmlDocument();
+                    XmlNode node = node3.CreateXmlDeclaration("1.0", "utf-8", null);
+                    node3.AppendChild(node);
+                    XmlComment parentNode = node3.CreateComment("Canceled...");
+                    XmlElement element2 = node3.CreateElement("eProPril1");
+                    node3.AppendChild(element2);
+                    // Puts the comment between the declaration and the root element.
+                    node3.InsertBefore(parentNode, element2);
+                    XmlElement element3 = node3.CreateElement("MedicalInstitution");
+                    XmlElement element4 = node3.CreateElement("Name");
+                    element4.InnerText = Tools.getData("ServicesExecutor", "Names", Application.StartupPath + @"\ePRO\settings.xml", this);
+                    element3.AppendChild(element4);
+                    XmlElement element5 = node3.CreateElement("Bulstat");
+                    element5.InnerText = Tools.getData("ServicesExecutor", "Bulstat", Application.StartupPath + @"\ePRO\settings.xml", this);
+                    element3.AppendChild(element5);
+                    XmlDocument document = new XmlDocument();
+                    // With no resolver, DTDs and external entities referenced by settings.xml are
+                    // not fetched while loading.
+                    document.XmlResolver = null;
+                    document.Load(Application.StartupPath + @"\ePRO\settings.xml");
+                    // Nodes from another XmlDocument must be imported before appending. If
+                    // settings.xml has no Code under its root, the failure lands in the catch
+                    // below and no export is written.
+                    XmlNode newChild = node3.ImportNode(document.DocumentElement.SelectSingleNode("Code"), true);
+                    element3.AppendChild(newChild);
+                    element2.AppendChild(element3);
+                    // RowNumber/Number is 1-based and follows the order of CheckedItems.
+                    int num = 0;
+                    foreach (string str2 in this.checkedListBox1.CheckedItems) {
+                        num++;
+                        XmlElement element6 = node3.CreateElement("RowNumber");
+                        XmlElement element7 = node3.CreateElement("Number");
+                        element7.InnerText = num.ToString();
+                        element6.AppendChild(element7);
+                        XmlElement element8 = node3.CreateElement("CodeOperation");
+                        element8.InnerText = "1";
+                        element6.AppendChild(element8);
+                        if (!Directory.Exists(Application.StartupPath + @"\ePRO\Cancel")) {
+                            Directory.CreateDirectory(Application.StartupPath + @"\ePRO\Cancel\");
+                        }
+                        // File.Copy without overwrite throws if the target exists, so a copy left
+                        // behind by an earlier failed run is removed first.
+                        if (File.Exists(Application.StartupPath + @"\ePRO\Cancel\" + str2)) {
+                            File.Delete(Application.StartupPath + @"\ePRO\Cancel\" + str2);
+                        }
+                        // The saved original is never edited; the Deleted fields are stamped on a
+                        // copy in the Cancel folder.
+                        File.Copy(Application.StartupPath + @"\ePRO\Saved\" + str2, Application.StartupPath + @"\ePRO\Cancel\" + str2);
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "DeletedNumber", Tools.getData("Statement", "Number", Application.StartupPath + @"\ePRO\Cancel\" + str2, this));
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "Day", Tools.ZeroLeads(DateTime.Today.Day, 2));
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "Month", Tools.ZeroLeads(DateTime.Today.Month, 2));
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "Year", DateTime.Today.Year.ToString());
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "Bulstat", Tools.getData("ServicesExecutor", "Bulstat", Application.StartupPath + @"\ePRO\settings.xml", this));
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "Code", Tools.getData("ServicesExecutor", "Code", Application.StartupPath + @"\ePRO\settings.xml", this));
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "ReasonForDelete", this.textBox1.Text);
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "ReasonForDeleteCode", "1");
+                        // The copy is reloaded after the SetValueChildNode calls so the imported
+                        // Deleted section carries the values just written.
+                        XmlDocument document2 = new XmlDocument();
+                        document2.XmlResolver = null;
+                        document2.Load(Application.StartupPath + @"\ePRO\Cancel\" + str2);
+                        XmlNode node5 = node3.ImportNode(document2.DocumentElement.SelectSingleNode("Statement"), true);
+                        element6.AppendChild(node5);
+                        node5 = node3.ImportNode(document2.DocumentElement.SelectSingleNode("Insured"), true);
+                        element6.AppendChild(node5);
+                        node5 = node3.ImportNode(document2.DocumentElement.SelectSingleNode("PROStay"), true);
+                        element6.AppendChild(node5);
+                        node5 = node3.ImportNode(document2.DocumentElement.SelectSingleNode("Deleted"), true);
+                        element6.AppendChild(node5);
+                        element2.AppendChild(element6);
+                        // The working copy is removed once its sections are imported; if an
+                        // exception stops the loop earlier, it stays until the next run deletes
+                        // it.
+                        File.Delete(Application.StartupPath + @"\ePRO\Cancel\" + str2);
+                    }
+                    XmlElement element10 = node3.CreateElement("Exported");
+                    element10.InnerText = "1";
+                    element2.AppendChild(element10);
+                    XmlElement element11 = node3.CreateElement("DateExport");
+                    XmlElement element12 = node3.CreateElement("Day");
+                    element12.InnerText = Tools.ZeroLeads(DateTime.Today.Day, 2);
+                    element11.AppendChild(element12);
+                    XmlElement element13 = node3.CreateElement("Month");
+                    element13.InnerText = Tools.ZeroLeads(DateTime.Today.Month, 2);
+                    element11.AppendChild(element13);
+                    XmlElement element14 = node3.CreateElement("Year");
+                    element14.InnerText = DateTime.Today.Year.ToString();
+                    element11.AppendChild(element14);
+                    element2.AppendChild(element11);
+                    XmlElement element15 = node3.CreateElement("Source");
+                    element15.InnerText = "ePro_WIN_NSSI";
+                    element2.AppendChild(element15);
+                    // Save comes before clearing the reason, so a failed save keeps the user's
+                    // text.
+                    node3.Save(filename);
+                    this.textBox1.Clear();
+                    MyMessageBox.Show(this, "Файлът с анулиран протокол се записа под името: " + filename);
+                    // Reuses the uncheck-all handler to reset the list and its header after a
+                    // successful export.
+                    this.button1_Click(sender, e);
+                } catch (Exception exception) {
+                    MyMessageBox.Show(this, exception.ToString(), "Неуспешен експорт");
+                }
+            }
+        }
+
+        private void button5_Click(object sender, EventArgs e) {
+            if (this.checkedListBox1.Items.Count != 0) {
+                this.checkAllow = true;
+                for (int i = 0; i < this.checkedListBox1.Items.Count; i++) {
+                    this.checkedListBox1.SetItemChecked(i, true);
+                }
+                this.groupBox1.Text = "  Всички протоколи: ";
+            }
+        }
+
+        private void Cancel_Load(object sender, EventArgs e) {
+            // checkBox1 is disabled and unchecked in the designer, so the list comes from the
+            // Saved folder.
+            this.label1.Text = this.ShowFiles(".xml", this.checkBox1.Checked).ToString();
+        }
+
+        private void checkedListBox1_ItemCheck(object sender, ItemCheckEventArgs e) {
+            // Any check change not made while checkAllow is true is undone here, so clicking an
+            // item's text never toggles it.
+            if (!this.checkAllow) {
+                e.NewValue = e.CurrentValue;
+            }
+        }
+
+        private void checkedListBox1_MouseDown(object sender, MouseEventArgs e) {
+            Point point = this.checkedListBox1.PointToClient(Cursor.Position);
+            for (int i = 0; i < this.checkedListBox1.Items.Count; i++) {
+                Rectangle itemRectangle = this.checkedListBox1.GetItemRectangle(i);
+                // Only the leftmost 16 pixels of a row, the check box area, count as a toggle
+                // click.
+                itemRectangle.Width = 0x10;
+                if (itemRectangle.Contains(point)) {
+                    // checkAllow is raised only around this one SetItemChecked call and lowered
+                    // again at once, so the ItemCheck guard lets exactly this change through.
+                    this.checkAllow = true;
+                    bool flag = !this.checkedListBox1.GetItemChecked(i);
+                    this.checkedListBox1.SetItemChecked(i, flag);
+                    this.checkAllow = false;
+                    break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Header wording depends on the checked count: 0 and 1 get fixed texts, otherwise e.g. 3
+        /// gives "3 протокола: ".
+        /// </summary>
+        private void checkedListBox1_SelectedIndexChanged(object sender, EventArgs e) {
+            int num = this.checkedListBox1.CheckedItems.Count;
+            switch (num) {
+                case 0:
+                    this.groupBox1.Text = " Протоколи: ";
+                    return;
+
+                case 1:
+                    this.groupBox1.Text = " Протокол: ";
+                    return;
+            }
+            this.groupBox1.Text = num.ToString() + " протокола: ";
+        }
+
+        protected override void Dispose(bool disposing) {
+            if (disposing && (this.components != null)) {
+                this.components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent() {
+            this.components = new Container();
+            this.groupBox1 = new GroupBox();
+            this.checkBox1 = new CheckBox();
+            this.label1 = new Label();
+            this.button5 = new Button();
+            this.button1 = new Button();
+            this.checkedListBox1 = new CheckedListBox();
+            this.button2 = new Button();
+            this.toolTip1 = new ToolTip(this.components);
+            this.textBox1 = new TextBox();
+            this.label2 = new Label();
+            this.groupBox1.SuspendLayout();
+            base.SuspendLayout();
+            this.groupBox1.Controls.Add(this.checkBox1);
+            this.groupBox1.Controls.Add(this.label1);
+            this.groupBox1.Controls.Add(this.button5);
+            this.groupBox1.Controls.Add(this.button1);
+            this.groupBox1.Controls.Add(this.checkedListBox1);
+            this.groupBox1.Location = new Point(12, 12);
+            this.groupBox1.Name = "groupBox1";
+            this.groupBox1.Size = new Size(0x106, 0x11a);
+            this.groupBox1.TabIndex = 0;
+            this.groupBox1.TabStop = false;
+            this.groupBox1.Text = " Протоколи: ";
+            this.checkBox1.AutoSize = true;
+            this.checkBox1.Enabled = false;
+            this.checkBox1.Location = new Point(0xf1, 0x106);
+            this.checkBox1.Name = "checkBox1";
+            this.checkBox1.Size = new Size(15, 14);
+            this.checkBox1.TabIndex = 0x1d;
+            this.toolTip1.SetToolTip(this.checkBox1, "показване на вече експортирани");
+            this.checkBox1.UseVisualStyleBackColor = true;
+            this.label1.AutoSize = true;
+            this.label1.Location = new Point(0x10, 0xfb);
+            this.label1.Name = "label1";
+            this.label1.Size = new Size(0x16, 13);
+            this.label1.TabIndex = 2;
+            this.label1.Text = "(...)";
+            this.toolTip1.SetToolTip(this.label1, "брой протоколи за експортиране");
+            this.button5.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, 0xcc);
+            this.button5.Location = new Point(0xe5, 30);
+            this.button5.Name = "button5";
+            this.button5.Size = new Size(0x16, 0x16);
+            this.button5.TabIndex = 0x1b;
+            this.button5.Text = "√";
+            this.toolTip1.SetToolTip(this.button5, "маркиране на всички");
+            this.button5.UseVisualStyleBackColor = true;
+            this.button5.Click += new EventHandler(this.button5_Click);
+            this.button1.Location = new Point(0xe5, 0xde);
+            this.button1.Name = "button1";
+            this.button1.Size = new Size(0x16, 0x16);
+            this.button1.TabIndex = 2;
+            this.button1.Text = "X";
+            this.toolTip1.SetToolTip(this.button1, "размаркиране на всички");
+            this.button1.UseVisualStyleBackColor = true;
+            this.button1.Click += new EventHandler(this.button1_Click);
+            this.checkedListBox1.FormattingEnabled = true;
+            this.checkedListBox1.Location = new Point(6, 30);
+            this.checkedListBox1.Name = "checkedListBox1";
+            this.checkedListBox1.Size = new Size(0xd9, 214);
+            this.checkedListBox1.TabIndex = 1;
+            this.checkedListBox1.ItemCheck += new ItemCheckEventHandler(this.checkedListBox1_ItemCheck);
+            this.checkedListBox1.SelectedIndexChanged += new EventHandler(this.checkedListBox1_SelectedIndexChanged);
+            this.checkedListBox1.MouseDown += new MouseEventHandler(this.checkedListBox1_MouseDown);
+            this.button2.Location = new Point(100, 0x153);
+            this.button2.Name = "button2";
+            this.button2.Size = new Size(0x4b, 0x17);
+            this.button2.TabIndex = 1;
+            this.button2.Text = "анулиране";
+            this.button2.UseVisualStyleBackColor = true;
+            this.button2.Click += new EventHandler(this.button2_Click);
+            this.textBox1.Location = new Point(12, 0x139);
+            this.textBox1.Name = "textBox1";
+            this.textBox1.Size = new Size(0x106, 20);
+            this.textBox1.TabIndex = 2;
+            this.label2.AutoSize = true;
+            this.label2.Location = new Point(12, 0x129);
+            this.label2.Name = "label2";
+            this.label2.Size = new Size(0x87, 13);
+            this.label2.TabIndex = 3;
+            this.label2.Text = "Причина за анулирането:";
+            base.AutoScaleDimensions = new SizeF(6f, 13f);
+            base.AutoScaleMode = AutoScaleMode.Font;
+            base.ClientSize = new Size(0x126, 0x173);
+            base.Controls.Add(this.label2);
+            base.Controls.Add(this.textBox1);
+            base.Controls.Add(this.button2);
+            base.Controls.Add(this.groupBox1);
+            base.FormBorderStyle = FormBorderStyle.FixedSingle;
+            base.MaximizeBox = false;
+            base.MinimizeBox = false;
+            base.Name = "Cancel";
+            this.Text = "анулиране на протоколи";
+            base.Load += new EventHandler(this.Cancel_Load);
+            this.groupBox1.ResumeLayout(false);
+            this.groupBox1.PerformLayout();
+            base.ResumeLayout(false);
+            base.PerformLayout();
+        }
+
+        /// <summary>
+        /// Fills the list with matching files, all pre-checked, newest creation time first, and
+        /// returns how many were added.
+        /// </summary>
+        private int ShowFiles(string extention, bool archive) {
+            string path = Application.StartupPath;
+            if (archive) {
+                path = path + @"\ePRO\Cancel\";
+            } else {
+                path = path + @"\ePRO\Saved\";
+            }
+            // A missing folder returns 0 and leaves the list as it was.
+            if (!Directory.Exists(path)) {
+                return 0;
+            }
+            this.checkedListBox1.Items.Clear();
+            int num = 0;
+            DirectoryInfo info = new DirectoryInfo(path);
+            foreach (FileInfo info2 in (from p in info.GetFiles("*.xml")
+                                        orderby p.CreationTime descending
+                                        select p).ToArray<FileInfo>()) {
+                // GetFiles with a three-letter extension pattern also matches longer extensions
+                // such as ".xmlx"; this exact, case-sensitive comparison drops them and also drops
+                // ".XML".
+                if (info2.Extension == extention) {
+                    num++;
+                    this.checkedListBox1.Items.Add(info2.Name, true);
+                }
+            }
+            return num;
+        }
+
+    }
+
+}

@@ -1,0 +1,7 @@
+namespace Pro
+{
+    public class Main
+    {
+        public static int beforeAdmissionDays;
+    }
+}

@@ -28,7 +28,7 @@ namespace Pro {
 
         private void button1_Click(object sender, EventArgs e) {
             this.checkAllow = true;
-            foreach (int num in this.checkedListBox1.CheckedIndices) {
+            foreach (int num in this.checkedListBox1.CheckedIndices.Cast<int>().ToList()) {
                 this.checkedListBox1.SetItemCheckState(num, CheckState.Unchecked);
             }
             this.groupBox1.Text = " Протоколи: ";

@@ -755,7 +755,7 @@ namespace Pro
             else
             {
                 string word = GetWord(num);
-                if (result.Length > 0 && word.Length > 0 && !word.Contains(" "))
+                if (result.Length > 0 && result.ToString() != "минус" && word.Length > 0 && !word.Contains(" "))
                 {
                     word = string.Format("и {0}", word);
                 }
@@ -802,7 +802,6 @@ namespace Pro
                         if (num == 1 && number % 10 == 1)
                         {
                             countable = true;
-                            female = false;
                         }
                         if (num == 1 && countable)
                         {
@@ -815,7 +814,7 @@ namespace Pro
                                 result.Append(" една");
                             }
                         }
-                        else if (num == 2 && number % 10 == 2)
+                        else if (num == 2 && number % 10 == 2 && !female)
                         {
                             result.Append(" два");
                         }

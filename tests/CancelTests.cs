@@ -13,9 +13,34 @@ using Xunit;
 
 namespace Pro.Tests
 {
+    public static class Boxes
+    {
+        // Runs the action; every message box it opens is closed and returned as "caption|text".
+        public static List<string> Closed(Action action, Form keep = null)
+        {
+            var messages = new List<string>();
+            var field = typeof(MessageBox).Assembly.GetType("System.Windows.Forms.MessageBox+MessageBoxForm")
+                .GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+            using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f != keep).ToList())
+                    {
+                        messages.Add(box.Text + "|" + field.GetValue(box));
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                action();
+                Application.DoEvents();
+            }
+            return messages;
+        }
+    }
+
     // The Cancel window as the program starts it, over an ePRO folder made beside the test host
-    // (Application.StartupPath) and removed afterwards. Message boxes are closed and recorded as
-    // "caption|text".
+    // (Application.StartupPath) and removed afterwards.
     public sealed class CancelWindow : IDisposable
     {
         public static readonly string EPro = Path.Combine(Application.StartupPath, "ePRO");
@@ -53,22 +78,7 @@ namespace Pro.Tests
 
         public void Press(string button)
         {
-            var field = typeof(MessageBox).Assembly.GetType("System.Windows.Forms.MessageBox+MessageBoxForm")
-                .GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-            using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f != Form).ToList())
-                    {
-                        Messages.Add(box.Text + "|" + field.GetValue(box));
-                        box.Close();
-                    }
-                };
-                timer.Start();
-                Get<Button>(button).PerformClick();
-                Application.DoEvents();
-            }
+            Messages.AddRange(Boxes.Closed(() => Get<Button>(button).PerformClick(), Form));
         }
 
         // A mouse-down as the list gets it from a click at x, y of the item's row.

@@ -31,6 +31,7 @@ namespace Pro {
             foreach (int num in this.checkedListBox1.CheckedIndices.Cast<int>().ToList()) {
                 this.checkedListBox1.SetItemCheckState(num, CheckState.Unchecked);
             }
+            this.checkAllow = false;
             this.groupBox1.Text = " Протоколи: ";
         }
 
@@ -160,6 +161,7 @@ namespace Pro {
                 for (int i = 0; i < this.checkedListBox1.Items.Count; i++) {
                     this.checkedListBox1.SetItemChecked(i, true);
                 }
+                this.checkAllow = false;
                 this.groupBox1.Text = "  Всички протоколи: ";
             }
         }

@@ -120,16 +120,22 @@ namespace Pro.Tests
         }
 
         [Fact]
-        public void MarksAllThenUnmarksAll()
+        public void MarksAllThenUnmarksAllAndTextClicksStillChangeNothing()
         {
             using (var w = new CancelWindow(CancelWindow.Settings, "a.xml", "b.xml"))
             {
                 w.Press("button5");
                 Assert.Equal(new[] { 0, 1 }, w.Checked);
                 Assert.Equal("  Всички протоколи: ", w.Header);
+                w.MouseDown(0, 40);
+                w.MouseDown(0, 40);
+                Assert.Equal(new[] { 0, 1 }, w.Checked);
                 w.Press("button1");
                 Assert.Empty(w.Checked);
                 Assert.Equal(" Протоколи: ", w.Header);
+                w.MouseDown(0, 40);
+                w.MouseDown(0, 40);
+                Assert.Empty(w.Checked);
                 Assert.Empty(w.Messages);
             }
         }

@@ -59,6 +59,7 @@ namespace Pro.Tests
         // Saved files are written in order, so the last one is the newest.
         public CancelWindow(string settings, params string[] saved)
         {
+            if (Directory.Exists(EPro)) Directory.Delete(EPro, true);
             Directory.CreateDirectory(EPro);
             File.WriteAllText(Path.Combine(EPro, "settings.xml"), settings);
             if (saved.Length > 0) Directory.CreateDirectory(Path.Combine(EPro, "Saved"));
@@ -81,7 +82,7 @@ namespace Pro.Tests
             Messages.AddRange(Boxes.Closed(() => Get<Button>(button).PerformClick(), Form));
         }
 
-        // A mouse-down as the list gets it from a click at x, y of the item's row.
+        // A click as the list gets it from the mouse, x pixels into the item's row.
         public void MouseDown(int item, int x)
         {
             var rect = List.GetItemRectangle(item);

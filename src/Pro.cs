@@ -843,7 +843,7 @@ namespace Pro
 
         public static string digitToWords(string input)
         {
-            var tempStr = input.Replace(" ", "");
+            var tempStr = Tools.Nstring(input.Replace(" ", ""));
 
             if (tempStr.Contains(Tools.DecimalSymbol()))
             {

@@ -213,6 +213,7 @@ namespace Pro.Tests
             Assert.Equal(words, cases.Select(n => NumberSpeller.Spell(n)));
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             Assert.Equal("хиляда двеста тридесет и четири лв и 56 ст", NumberSpeller.digitToWords("1 234.56"));
+            Assert.Equal("хиляда двеста тридесет и четири лв и 56 ст", NumberSpeller.digitToWords("1 234,56"));
             Assert.Equal("петнадесет", NumberSpeller.digitToWords("15"));
         }
     }

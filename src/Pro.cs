@@ -492,7 +492,7 @@ namespace Pro
 
             var dateDuration = endDate - startDate;
 
-            var days = dateDuration.TotalDays.ToString("#");
+            var days = dateDuration.TotalDays.ToString("0");
 
             return days;
         }

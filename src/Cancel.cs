@@ -49,101 +49,101 @@ namespace Pro {
                 // "03"; the last separator leaves an underscore before ".xml".
                 string filename = string.Format("{0}_{1}_{2}_{3}_{4}_{5}_{6}_{7}", new object[] { Application.StartupPath + @"\ePRO\Export\EPro", DateTime.Today.Year.ToString(), Tools.ZeroLeads(DateTime.Today.Month, 2), Tools.ZeroLeads(DateTime.Today.Day, 2), Tools.ZeroLeads(DateTime.Now.Hour, 2), Tools.ZeroLeads(DateTime.Now.Minute, 2), Tools.ZeroLeads(DateTime.Now.Second, 2), ".xml" });
                 try {
-                    XmlDocument node3 = new XmlDocument();
-                    XmlNode node = node3.CreateXmlDeclaration("1.0", "utf-8", null);
-                    node3.AppendChild(node);
-                    XmlComment parentNode = node3.CreateComment("Canceled...");
-                    XmlElement element2 = node3.CreateElement("eProPril1");
-                    node3.AppendChild(element2);
+                    XmlDocument exportDoc = new XmlDocument();
+                    XmlNode declaration = exportDoc.CreateXmlDeclaration("1.0", "utf-8", null);
+                    exportDoc.AppendChild(declaration);
+                    XmlComment comment = exportDoc.CreateComment("Canceled...");
+                    XmlElement root = exportDoc.CreateElement("eProPril1");
+                    exportDoc.AppendChild(root);
                     // Puts the comment between the declaration and the root element.
-                    node3.InsertBefore(parentNode, element2);
-                    XmlElement element3 = node3.CreateElement("MedicalInstitution");
-                    XmlElement element4 = node3.CreateElement("Name");
-                    element4.InnerText = Tools.getData("ServicesExecutor", "Names", Application.StartupPath + @"\ePRO\settings.xml", this);
-                    element3.AppendChild(element4);
-                    XmlElement element5 = node3.CreateElement("Bulstat");
-                    element5.InnerText = Tools.getData("ServicesExecutor", "Bulstat", Application.StartupPath + @"\ePRO\settings.xml", this);
-                    element3.AppendChild(element5);
-                    XmlDocument document = new XmlDocument();
+                    exportDoc.InsertBefore(comment, root);
+                    XmlElement institution = exportDoc.CreateElement("MedicalInstitution");
+                    XmlElement name = exportDoc.CreateElement("Name");
+                    name.InnerText = Tools.getData("ServicesExecutor", "Names", Application.StartupPath + @"\ePRO\settings.xml", this);
+                    institution.AppendChild(name);
+                    XmlElement bulstat = exportDoc.CreateElement("Bulstat");
+                    bulstat.InnerText = Tools.getData("ServicesExecutor", "Bulstat", Application.StartupPath + @"\ePRO\settings.xml", this);
+                    institution.AppendChild(bulstat);
+                    XmlDocument settings = new XmlDocument();
                     // With no resolver, DTDs and external entities referenced by settings.xml are
                     // not fetched while loading.
-                    document.XmlResolver = null;
-                    document.Load(Application.StartupPath + @"\ePRO\settings.xml");
+                    settings.XmlResolver = null;
+                    settings.Load(Application.StartupPath + @"\ePRO\settings.xml");
                     // Nodes from another XmlDocument must be imported before appending. If
                     // settings.xml has no Code under its root, the failure lands in the catch
                     // below and no export is written.
-                    XmlNode newChild = node3.ImportNode(document.DocumentElement.SelectSingleNode("Code"), true);
-                    element3.AppendChild(newChild);
-                    element2.AppendChild(element3);
+                    XmlNode code = exportDoc.ImportNode(settings.DocumentElement.SelectSingleNode("Code"), true);
+                    institution.AppendChild(code);
+                    root.AppendChild(institution);
                     // RowNumber/Number is 1-based and follows the order of CheckedItems.
-                    int num = 0;
-                    foreach (string str2 in this.checkedListBox1.CheckedItems) {
-                        num++;
-                        XmlElement element6 = node3.CreateElement("RowNumber");
-                        XmlElement element7 = node3.CreateElement("Number");
-                        element7.InnerText = num.ToString();
-                        element6.AppendChild(element7);
-                        XmlElement element8 = node3.CreateElement("CodeOperation");
-                        element8.InnerText = "1";
-                        element6.AppendChild(element8);
+                    int position = 0;
+                    foreach (string protocol in this.checkedListBox1.CheckedItems) {
+                        position++;
+                        XmlElement rowNumber = exportDoc.CreateElement("RowNumber");
+                        XmlElement number = exportDoc.CreateElement("Number");
+                        number.InnerText = position.ToString();
+                        rowNumber.AppendChild(number);
+                        XmlElement codeOperation = exportDoc.CreateElement("CodeOperation");
+                        codeOperation.InnerText = "1";
+                        rowNumber.AppendChild(codeOperation);
                         if (!Directory.Exists(Application.StartupPath + @"\ePRO\Cancel")) {
                             Directory.CreateDirectory(Application.StartupPath + @"\ePRO\Cancel\");
                         }
                         // File.Copy without overwrite throws if the target exists, so a copy left
                         // behind by an earlier failed run is removed first.
-                        if (File.Exists(Application.StartupPath + @"\ePRO\Cancel\" + str2)) {
-                            File.Delete(Application.StartupPath + @"\ePRO\Cancel\" + str2);
+                        if (File.Exists(Application.StartupPath + @"\ePRO\Cancel\" + protocol)) {
+                            File.Delete(Application.StartupPath + @"\ePRO\Cancel\" + protocol);
                         }
                         // The saved original is never edited; the Deleted fields are stamped on a
                         // copy in the Cancel folder.
-                        File.Copy(Application.StartupPath + @"\ePRO\Saved\" + str2, Application.StartupPath + @"\ePRO\Cancel\" + str2);
-                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "DeletedNumber", Tools.getData("Statement", "Number", Application.StartupPath + @"\ePRO\Cancel\" + str2, this));
-                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "Day", Tools.ZeroLeads(DateTime.Today.Day, 2));
-                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "Month", Tools.ZeroLeads(DateTime.Today.Month, 2));
-                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "Year", DateTime.Today.Year.ToString());
-                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "Bulstat", Tools.getData("ServicesExecutor", "Bulstat", Application.StartupPath + @"\ePRO\settings.xml", this));
-                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "Code", Tools.getData("ServicesExecutor", "Code", Application.StartupPath + @"\ePRO\settings.xml", this));
-                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "ReasonForDelete", this.textBox1.Text);
-                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + str2, "Deleted", "ReasonForDeleteCode", "1");
+                        File.Copy(Application.StartupPath + @"\ePRO\Saved\" + protocol, Application.StartupPath + @"\ePRO\Cancel\" + protocol);
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + protocol, "Deleted", "DeletedNumber", Tools.getData("Statement", "Number", Application.StartupPath + @"\ePRO\Cancel\" + protocol, this));
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + protocol, "Deleted", "Day", Tools.ZeroLeads(DateTime.Today.Day, 2));
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + protocol, "Deleted", "Month", Tools.ZeroLeads(DateTime.Today.Month, 2));
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + protocol, "Deleted", "Year", DateTime.Today.Year.ToString());
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + protocol, "Deleted", "Bulstat", Tools.getData("ServicesExecutor", "Bulstat", Application.StartupPath + @"\ePRO\settings.xml", this));
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + protocol, "Deleted", "Code", Tools.getData("ServicesExecutor", "Code", Application.StartupPath + @"\ePRO\settings.xml", this));
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + protocol, "Deleted", "ReasonForDelete", this.textBox1.Text);
+                        Tools.SetValueChildNode(Application.StartupPath + @"\ePRO\Cancel\" + protocol, "Deleted", "ReasonForDeleteCode", "1");
                         // The copy is reloaded after the SetValueChildNode calls so the imported
                         // Deleted section carries the values just written.
-                        XmlDocument document2 = new XmlDocument();
-                        document2.XmlResolver = null;
-                        document2.Load(Application.StartupPath + @"\ePRO\Cancel\" + str2);
-                        XmlNode node5 = node3.ImportNode(document2.DocumentElement.SelectSingleNode("Statement"), true);
-                        element6.AppendChild(node5);
-                        node5 = node3.ImportNode(document2.DocumentElement.SelectSingleNode("Insured"), true);
-                        element6.AppendChild(node5);
-                        node5 = node3.ImportNode(document2.DocumentElement.SelectSingleNode("PROStay"), true);
-                        element6.AppendChild(node5);
-                        node5 = node3.ImportNode(document2.DocumentElement.SelectSingleNode("Deleted"), true);
-                        element6.AppendChild(node5);
-                        element2.AppendChild(element6);
+                        XmlDocument copy = new XmlDocument();
+                        copy.XmlResolver = null;
+                        copy.Load(Application.StartupPath + @"\ePRO\Cancel\" + protocol);
+                        XmlNode section = exportDoc.ImportNode(copy.DocumentElement.SelectSingleNode("Statement"), true);
+                        rowNumber.AppendChild(section);
+                        section = exportDoc.ImportNode(copy.DocumentElement.SelectSingleNode("Insured"), true);
+                        rowNumber.AppendChild(section);
+                        section = exportDoc.ImportNode(copy.DocumentElement.SelectSingleNode("PROStay"), true);
+                        rowNumber.AppendChild(section);
+                        section = exportDoc.ImportNode(copy.DocumentElement.SelectSingleNode("Deleted"), true);
+                        rowNumber.AppendChild(section);
+                        root.AppendChild(rowNumber);
                         // The working copy is removed once its sections are imported; if an
                         // exception stops the loop earlier, it stays until the next run deletes
                         // it.
-                        File.Delete(Application.StartupPath + @"\ePRO\Cancel\" + str2);
+                        File.Delete(Application.StartupPath + @"\ePRO\Cancel\" + protocol);
                     }
-                    XmlElement element10 = node3.CreateElement("Exported");
-                    element10.InnerText = "1";
-                    element2.AppendChild(element10);
-                    XmlElement element11 = node3.CreateElement("DateExport");
-                    XmlElement element12 = node3.CreateElement("Day");
-                    element12.InnerText = Tools.ZeroLeads(DateTime.Today.Day, 2);
-                    element11.AppendChild(element12);
-                    XmlElement element13 = node3.CreateElement("Month");
-                    element13.InnerText = Tools.ZeroLeads(DateTime.Today.Month, 2);
-                    element11.AppendChild(element13);
-                    XmlElement element14 = node3.CreateElement("Year");
-                    element14.InnerText = DateTime.Today.Year.ToString();
-                    element11.AppendChild(element14);
-                    element2.AppendChild(element11);
-                    XmlElement element15 = node3.CreateElement("Source");
-                    element15.InnerText = "ePro_WIN_NSSI";
-                    element2.AppendChild(element15);
+                    XmlElement exported = exportDoc.CreateElement("Exported");
+                    exported.InnerText = "1";
+                    root.AppendChild(exported);
+                    XmlElement dateExport = exportDoc.CreateElement("DateExport");
+                    XmlElement day = exportDoc.CreateElement("Day");
+                    day.InnerText = Tools.ZeroLeads(DateTime.Today.Day, 2);
+                    dateExport.AppendChild(day);
+                    XmlElement month = exportDoc.CreateElement("Month");
+                    month.InnerText = Tools.ZeroLeads(DateTime.Today.Month, 2);
+                    dateExport.AppendChild(month);
+                    XmlElement year = exportDoc.CreateElement("Year");
+                    year.InnerText = DateTime.Today.Year.ToString();
+                    dateExport.AppendChild(year);
+                    root.AppendChild(dateExport);
+                    XmlElement source = exportDoc.CreateElement("Source");
+                    source.InnerText = "ePro_WIN_NSSI";
+                    root.AppendChild(source);
                     // Save comes before clearing the reason, so a failed save keeps the user's
                     // text.
-                    node3.Save(filename);
+                    exportDoc.Save(filename);
                     this.textBox1.Clear();
                     MyMessageBox.Show(this, "Файлът с анулиран протокол се записа под името: " + filename);
                     // Reuses the uncheck-all handler to reset the list and its header after a

@@ -47,7 +47,7 @@ namespace Pro {
                 }
                 // Builds "EPro_YYYY_MM_DD_hh_mm_ss_.xml" with two-digit parts, e.g. month 3 gives
                 // "03"; the last separator leaves an underscore before ".xml".
-                string filename = string.Format("{0}_{1}_{2}_{3}_{4}_{5}_{6}_{7}", new object[] { Application.StartupPath + @"\ePRO\Export\EPro", DateTime.Today.Year.ToString(), Tools.ZeroLeads(DateTime.Today.Month, 2), Tools.ZeroLeads(DateTime.Today.Day, 2), Tools.ZeroLeads(DateTime.Now.Hour, 2), Tools.ZeroLeads(DateTime.Now.Minute, 2), Tools.ZeroLeads(DateTime.Now.Second, 2), ".xml" });
+                string filename = string.Format("{0}_{1}_{2}_{3}_{4}_{5}_{6}_{7}", Application.StartupPath + @"\ePRO\Export\EPro", DateTime.Today.Year.ToString(), Tools.ZeroLeads(DateTime.Today.Month, 2), Tools.ZeroLeads(DateTime.Today.Day, 2), Tools.ZeroLeads(DateTime.Now.Hour, 2), Tools.ZeroLeads(DateTime.Now.Minute, 2), Tools.ZeroLeads(DateTime.Now.Second, 2), ".xml");
                 try {
                     XmlDocument exportDoc = new XmlDocument();
                     XmlNode declaration = exportDoc.CreateXmlDeclaration("1.0", "utf-8", null);
@@ -191,8 +191,7 @@ namespace Pro {
                     // checkAllow is raised only around this one SetItemChecked call and lowered
                     // again at once, so the ItemCheck guard lets exactly this change through.
                     this.checkAllow = true;
-                    bool flag = !this.checkedListBox1.GetItemChecked(i);
-                    this.checkedListBox1.SetItemChecked(i, flag);
+                    this.checkedListBox1.SetItemChecked(i, !this.checkedListBox1.GetItemChecked(i));
                     this.checkAllow = false;
                     break;
                 }
@@ -342,16 +341,16 @@ namespace Pro {
             }
             this.checkedListBox1.Items.Clear();
             int num = 0;
-            DirectoryInfo info = new DirectoryInfo(path);
-            foreach (FileInfo info2 in (from p in info.GetFiles("*.xml")
-                                        orderby p.CreationTime descending
-                                        select p).ToArray<FileInfo>()) {
+            DirectoryInfo folder = new DirectoryInfo(path);
+            foreach (FileInfo file in from p in folder.GetFiles("*.xml")
+                                      orderby p.CreationTime descending
+                                      select p) {
                 // GetFiles with a three-letter extension pattern also matches longer extensions
                 // such as ".xmlx"; this exact, case-sensitive comparison drops them and also drops
                 // ".XML".
-                if (info2.Extension == extention) {
+                if (file.Extension == extention) {
                     num++;
-                    this.checkedListBox1.Items.Add(info2.Name, true);
+                    this.checkedListBox1.Items.Add(file.Name, true);
                 }
             }
             return num;
